@@ -5,7 +5,7 @@ namespace StateSignalMapping
 
     public class SignalPrinter
     {
-        private static readonly string FILE_FULL_PATH = @".\SignalValues.txt";
+        private static readonly string FILE_FULL_PATH = Path.Combine(".", "SignalValues.txt");
 
         public static void PrintSignal(BitArray bitArray)
         {
