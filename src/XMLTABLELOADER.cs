@@ -28,9 +28,8 @@ namespace StateSignalMapping
                     // Deserialization needs the public setters on Signals and the public fields on
                     // SignalEnumMapping. SignalsArray is skipped because of XmlIgnore.
                     var xmlDeserializer = new XmlSerializer(typeof(PlatformSignalMapping));
-                    var fileStream= File.OpenRead(fullPath);
+                    using var fileStream= File.OpenRead(fullPath);
                     var mappingTable = xmlDeserializer.Deserialize(fileStream);
-                    fileStream.Close();
                     return (PlatformSignalMapping)mappingTable;
                 }
 

@@ -59,11 +59,16 @@ namespace StateSignalMapping.Tests
         }
 
         [Fact]
-        public void LoadMappingTable_MissingFile_ThrowsNamingFullPath()
+        public void LoadMappingTable_MissingOrMalformedFile_ThrowsNamingFullPath()
         {
             var exception = Assert.Throws<Exception>(() => XmlTableLoader.LoadMappingTable("NoSuchTable.xml"));
 
             Assert.Contains(Path.Combine(AppContext.BaseDirectory, "NoSuchTable.xml"), exception.Message);
+
+            var malformed = Path.Combine(AppContext.BaseDirectory, "MalformedTable.xml");
+            File.WriteAllText(malformed, "<ArrayOfSignalEnumMapping>");
+            Assert.Throws<Exception>(() => XmlTableLoader.LoadMappingTable(malformed));
+            new FileStream(malformed, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]
