@@ -29,8 +29,7 @@ namespace StateSignalMapping
                     // SignalEnumMapping. SignalsArray is skipped because of XmlIgnore.
                     var xmlDeserializer = new XmlSerializer(typeof(PlatformSignalMapping));
                     using var fileStream= File.OpenRead(fullPath);
-                    var mappingTable = xmlDeserializer.Deserialize(fileStream);
-                    return (PlatformSignalMapping)mappingTable;
+                    return (PlatformSignalMapping)xmlDeserializer.Deserialize(fileStream);
                 }
 
                 if (string.IsNullOrEmpty(fullPath))
