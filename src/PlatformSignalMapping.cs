@@ -52,7 +52,7 @@ namespace StateSignalMapping
             // throws. Printing happens before the type check, so a non-enum T still gets printed.
             if (Convert.ToBoolean(ConfigurationManager.AppSettings["PrintSignal"]))
             {
-            SignalPrinter.PrintSignal(signalArray);
+                SignalPrinter.PrintSignal(signalArray);
             }
 
             if (!typeof (T).IsEnum)
@@ -148,8 +148,7 @@ namespace StateSignalMapping
             var signalString = new StringBuilder();
             for (var i = 0; i < bitArray.Count; i++)
             {
-                var c = (bitArray[(i)]) ? ('1') : ('0');
-                signalString.Append(c);
+                signalString.Append(bitArray[i] ? '1' : '0');
             }
 
             return signalString.ToString();
@@ -175,7 +174,7 @@ namespace StateSignalMapping
 
                 for (var i = 0; i < signalString.Length; i++)
                 {
-                    if (signalString[i] == 'x')
+                    if (signalString[i] == Signals.IGNORE_CHAR)
                     {
                         continue;
                     }
